@@ -10,7 +10,7 @@ namespace zenrilor.dodatki.nexo.Tests
             Assert.False(UstawieniaGlobalne.CzyWaznaLicencja("demo"));
 
             UstawieniaGlobalne.PodanyKlucz = "ABCD-1234-EFGH";
-            Assert.False(UstawieniaGlobalne.CzyWaznaLicencja("5260250995"));
+            Assert.False(UstawieniaGlobalne.CzyWaznaLicencja("1234563218"));
         }
     }
 }
