@@ -43,6 +43,9 @@ namespace zenrilor.dodatki.nexo.Tests
         {
             SqlException blad = Assert.Throws<SqlException>(() => baza.Polacz("zle-haslo"));
             Assert.Equal(18456, blad.Number);
+            // bez połączenia listy zgłaszają błąd (okno go pokazuje), a NIP jest pusty, więc nie pasuje do licencji
+            Assert.Throws<SqlException>(() => BazaHelper.PobierzUzytkownikow());
+            Assert.Equal("", BazaHelper.PobierzNIP());
 
             baza.Polacz();
             Assert.Equal("1234563218", BazaHelper.PobierzNIP());
