@@ -142,11 +142,11 @@ namespace SerwerNexoSql
 
         bool Logowanie(byte[] d, Odpowiedz o, ref string baza)
         {
-            string Pole(int poz, bool haslo = false)
+            string Pole(int poz, bool zakodowane = false)
             {
                 byte[] b = new byte[BitConverter.ToUInt16(d, poz + 2) * 2];
                 Array.Copy(d, BitConverter.ToUInt16(d, poz), b, 0, b.Length);
-                if (haslo)
+                if (zakodowane)
                     for (int i = 0; i < b.Length; i++)
                     {
                         int x = b[i] ^ 0xA5;
