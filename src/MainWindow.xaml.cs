@@ -127,7 +127,7 @@ namespace zenrilor.dodatki.nexo
         }
         private async Task ZaladujPromoBox()
         {
-            Task.Run(() =>
+            await Dispatcher.InvokeAsync(() =>
             {
 
                 webBrowser.Navigate(UstawieniaGlobalne.PromoLink);
