@@ -64,7 +64,7 @@ namespace zenrilor.dodatki.nexo
     public class Uzytkownik
     {
         public Guid Id { get; set; }
-        public string Sygrantura { get; set; }
+        public string Sygnatura { get; set; }
         public string Nazwa { get; set; }
     }
 }

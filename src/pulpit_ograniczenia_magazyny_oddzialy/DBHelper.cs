@@ -96,7 +96,7 @@ namespace zenrilor.dodatki.nexo
                     {
                         Uzytkownik user = new Uzytkownik();
                         user.Id = czytnik.GetGuid(0);
-                        user.Sygrantura = czytnik.GetString(1);
+                        user.Sygnatura = czytnik.GetString(1);
                         user.Nazwa = czytnik.GetString(2);
                         lista.Add(user);
                     }
