@@ -435,43 +435,6 @@ namespace zenrilor.dodatki.nexo
             hasloTextBox.IsEnabled = true;
         }
 
-        private string WersjaPodmiotu(string podmiot)
-        {
-            string wersja = "(nie wybrano)";
-
-            if (podmiot != "")
-            {
-                string query = "select VersionMajor, VersionMinor, VersionBuild  from [" + (podmiot ?? "").Replace("]", "]]") + "].[InsLauncher].[InstalledProducts]";
-
-                try
-                {
-                    if (BazaHelper.sqlConn.State == ConnectionState.Closed)
-                        BazaHelper.sqlConn.Open();
-
-                    SqlDataAdapter da = new SqlDataAdapter(new SqlCommand(query, BazaHelper.sqlConn));
-                    DataTable dredit = new DataTable();
-                    da.Fill(dredit);
-
-                    for (int j = 0; j < dredit.Rows.Count; j++)
-                    {
-                        wersja = dredit.Rows[j]["VersionMajor"].ToString() + "." + dredit.Rows[j]["VersionMinor"].ToString() + "." + dredit.Rows[j]["VersionBuild"].ToString();
-                    }
-                    da.Dispose();
-
-                }
-                catch
-                {
-                }
-                finally
-                {
-                    if (BazaHelper.sqlConn.State == ConnectionState.Open)
-                        BazaHelper.sqlConn.Close();
-                }
-            }
-
-            return wersja;
-        }
-
         private void UI_ZmienStan(bool stan)
         {
             uruchomButton.IsEnabled = stan;
