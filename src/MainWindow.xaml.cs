@@ -177,7 +177,7 @@ namespace zenrilor.dodatki.nexo
                 }
 
                 this.dataGridViewMagazyny.ItemsSource = null;
-                this.dataGridViewMagazyny.ItemsSource = ListaBlokadMag_All.ToList(); ;
+                this.dataGridViewMagazyny.ItemsSource = ListaBlokadMag_All.ToList();
 
             }
             catch (Exception ex)
@@ -203,7 +203,7 @@ namespace zenrilor.dodatki.nexo
                 }
 
                 this.dataGridViewOddzialy.ItemsSource = null;
-                this.dataGridViewOddzialy.ItemsSource = ListaBlokadOddzialow_All.ToList(); ;
+                this.dataGridViewOddzialy.ItemsSource = ListaBlokadOddzialow_All.ToList();
 
             }
             catch (Exception ex)

@@ -58,7 +58,7 @@ namespace zenrilor.dodatki.nexo
         /// </summary>
         public static bool SprawdzPolaczenie()
         {
-            bool Wynik = false; ;
+            bool Wynik = false;
             try
             {
                 serverConnBuilder.DataSource = DanePolaczenia.Serwer;
