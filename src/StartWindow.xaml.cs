@@ -12,6 +12,7 @@ using System.Diagnostics;
 using System.ComponentModel;
 using System.Windows.Documents;
 using System.Windows.Navigation;
+using System.Configuration;
 
 namespace zenrilor.dodatki.nexo
 {
@@ -41,6 +42,13 @@ namespace zenrilor.dodatki.nexo
         #endregion
 
         #region Metody wykorzystywane w kodzie xaml
+
+        static StartWindow()
+        {
+            //ustawienia poprzedniej wersji przenoszone raz, zanim powstaną ustawienia tej wersji
+            if (!ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.PerUserRoamingAndLocal).HasFile)
+                Properties.Settings.Default.Upgrade();
+        }
 
         public StartWindow()
         {
@@ -307,7 +315,6 @@ namespace zenrilor.dodatki.nexo
                     Properties.Settings.Default.dostosowano = true;
 
                     Properties.Settings.Default.Save();
-                    Properties.Settings.Default.Upgrade();
 
                     uruchomBylKlikniety = true;
 
@@ -377,7 +384,6 @@ namespace zenrilor.dodatki.nexo
             Properties.Settings.Default.autentykacje = string.Join(";", autentykacje.ToArray());
 
             Properties.Settings.Default.Save();
-            Properties.Settings.Default.Upgrade();
 
 
             ladujNipy();
@@ -416,7 +422,6 @@ namespace zenrilor.dodatki.nexo
                     Properties.Settings.Default.autentykacje = string.Join(";", autentykacje.ToArray());
 
                     Properties.Settings.Default.Save();
-                    Properties.Settings.Default.Upgrade();
 
                     ladujNipy();
                 }
