@@ -308,7 +308,7 @@ namespace zenrilor.dodatki.nexo
                     Properties.Settings.Default.sqluser = userTextBox.Text;
                     Properties.Settings.Default.sqlpass = hasloTextBox.Password;
 
-                    Properties.Settings.Default.podmiot = podmiotyComboBox.SelectedValue.ToString();
+                    Properties.Settings.Default.podmiot = podmiotyComboBox.Text;
                     Properties.Settings.Default.nip = textBoxNip.Text;
                     Properties.Settings.Default.klucz = textBoxKlucz.Text;
 
