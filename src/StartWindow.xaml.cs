@@ -72,8 +72,8 @@ namespace zenrilor.dodatki.nexo
                 {
                     try
                     {
-                        int moja = int.Parse(UstawieniaGlobalne.Wersja.Replace(".", ""));
-                        int bieżąca = int.Parse(UstawieniaGlobalne.InfoOWersji[0].Replace(".", ""));
+                        Version moja = Version.Parse(UstawieniaGlobalne.Wersja);
+                        Version bieżąca = Version.Parse(UstawieniaGlobalne.InfoOWersji[0]);
 
                         labelWersja.ToolTip = new ToolTip();
 
