@@ -258,6 +258,7 @@ namespace zenrilor.dodatki.nexo
                 }
                 catch
                 {
+                    throw;
                 }
                 finally
                 {
